@@ -23,6 +23,8 @@ public class AdScript : MonoBehaviour {
 
 	private InMobiAds.Api.BannerAd inMobiBanner;
 
+	string leaderboardId = "YOUR_LEADERBOARD_ID";
+
 	string appPackageName = "com.midetec.horseracing";
 	string removeAdsPackageName = "com.midetec.horseracingmachine";
 
@@ -59,6 +61,7 @@ public class AdScript : MonoBehaviour {
 			adsValue = PlayerPrefs.GetInt ("adsValue", UnityEngine.Random.Range (0, MAX_ADS_NETWORK));
 			// Guards against a second request pass if Awake runs again on this instance.
 			isSetupAds = true;
+			StartCoroutine (CheckEUString ());
 			RequestBanner ();
 			RequestInterstitial ();
 		}
@@ -133,6 +136,7 @@ public class AdScript : MonoBehaviour {
 
 	//================================GPS
 	public void UpdateHighScore (int bestScore) {
+		Social.ReportScore (bestScore, leaderboardId, (bool success) => {});
 	}
 
 	public void StartPlayGameServices () {
@@ -140,6 +144,7 @@ public class AdScript : MonoBehaviour {
 	}
 
 	private void LogIn () {
+		Social.localUser.Authenticate ((bool success) => {});
 	}
 	//================================GPS
 

@@ -571,5 +571,7 @@ public class GameScript : AdScript {
 	}
 
 	public void ButtonHighScoreTouch () {
+		UpdateHighScore (bestScore);
+		Social.ShowLeaderboardUI ();
 	}
 }

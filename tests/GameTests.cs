@@ -135,6 +135,9 @@ public class GameTests {
 		Assert.True(Scene.Showing(game.btnStart));
 	}
 
+	// With this seed the race's draw is the one in ten that makes a horse fall.
+	const int FallSeed = 0;
+
 	[Fact]
 	public void FallShowsTheFallenHorsesImageUntilTheBetView () {
 		GameScript game = Launch();
@@ -151,8 +154,6 @@ public class GameTests {
 		Assert.Equal(25.3f, game.imgNgaNgua.transform.localPosition.y);
 		Assert.Equal(0, game.ngangua);
 	}
-
-	const int FallSeed = 0;
 
 	[Fact]
 	public void EveryFourthReturnShowsTheNextAdNetworkKeptAcrossLaunches () {

@@ -61,6 +61,7 @@ public class AdScript : MonoBehaviour {
 			adsValue = PlayerPrefs.GetInt ("adsValue", UnityEngine.Random.Range (0, MAX_ADS_NETWORK));
 			// Guards against a second request pass if Awake runs again on this instance.
 			isSetupAds = true;
+			isEU = PlayerPrefs.GetInt ("isEU", 0);
 			StartCoroutine (CheckEUString ());
 			RequestBanner ();
 			RequestInterstitial ();

@@ -34,6 +34,8 @@ public class HorseScript : MonoBehaviour
                     audioSource.PlayOneShot(nnSound);
                     isNgangua = true;
                     dOfHorse = 0;
+                    currentVelocity = new Vector2(0, 0);
+                    return;
                 }
                 else{
                      // Legs from 8 on send index+1, which leaves status 8 for the stumble

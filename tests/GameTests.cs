@@ -53,7 +53,8 @@ public class GameTests {
 
 		Scene.Run(game, "tap 12");
 		PlayerPrefs.SetString("Last5R", "35,12,0,0,0");
-		game = Launch(false);
+		PlayerPrefs.SetInt("isEU", 1);
+		Assert.Contains("AdMob: interstitial loaded, extras: npa=1", Printed(() => game = Launch(false)));
 		Assert.Equal("99", game.txtBetCoin.text);
 		Assert.Equal(new[] {"3 - 5", "1 - 2", ""}, new[] {game.txtResult1.text, game.txtResult2.text, game.txtResult3.text});
 
@@ -146,7 +147,14 @@ public class GameTests {
 		Scene.Run(game, "start");
 		int fallen = game.ngangua;
 		Assert.InRange(fallen, 1, 6);
-		Scene.Run(game, "wait 30");
+		HorseScript horse = new[] {game.horseNum1, game.horseNum2, game.horseNum3, game.horseNum4, game.horseNum5, game.horseNum6}[fallen - 1].GetComponent<HorseScript>();
+		for (int frame = 0; frame < 1500 && game.imgNgaNgua.transform.localPosition.y != 15.3f; frame ++) {Engine.Frames(1);}
+		// The fallen horse stays where it fell while the others run on.
+		Vector3 fell = horse.transform.localPosition;
+		Scene.Run(game, "wait 1");
+		Assert.Equal(fell, horse.transform.localPosition);
+		Assert.Equal(0, horse.dOfHorse);
+		Scene.Run(game, "wait 10");
 		Assert.Equal(15.3f, game.imgNgaNgua.transform.localPosition.y);
 		Assert.Equal("Images/h" + fallen + "_nn", game.imgNgaNgua.sprite.name);
 		Assert.DoesNotContain("" + fallen, game.txtResults.text);

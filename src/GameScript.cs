@@ -386,13 +386,10 @@ public class GameScript : AdScript {
 
 		FindObjectOfType<CameraGameScript>().UpdateGameState (false);
 
-		float cons_Y = 3.85f;
-		float cons_X = -8.8f;
+		float cons_Y = 1.65f;
+		float cons_X = -36.1f;
 		const float x = 1.9f;
 		const float y = 3f;
-
-		cons_X = -36.1f;
-		cons_Y = 1.65f;
 
 		// Lays out 15 cells in a triangle: column i holds i + 1 cells, matching the order of
 		// indexOfWinBet.
@@ -472,9 +469,8 @@ public class GameScript : AdScript {
 	private void UpdateOdds () {
 		string[] newOddsAr = newOdds.Split(new string[] {","}, StringSplitOptions.None)[oddsIndex].Split(new string[] {" "}, StringSplitOptions.None);
 		for (int i = 0; i < arrayBetButtons.Count; i ++) {
-			Component comButton = arrayBetButtons[i];
-			comButton.GetComponent<ButtonBetScript>().txtOdd.text = newOddsAr[i];
-			comButton.GetComponent<ButtonBetScript>().ResetValue ();
+			arrayBetButtons[i].GetComponent<ButtonBetScript>().txtOdd.text = newOddsAr[i];
+			arrayBetButtons[i].GetComponent<ButtonBetScript>().ResetValue ();
 		}
 	}
 
@@ -520,8 +516,7 @@ public class GameScript : AdScript {
 
 		int totalBet = 0;
 		for (int i = 0; i < arrayBetButtons.Count; i ++) {
-			Button button = arrayBetButtons[i];
-			totalBet += button.GetComponent<ButtonBetScript>().betValue;
+			totalBet += arrayBetButtons[i].GetComponent<ButtonBetScript>().betValue;
 		}
 
 		PlayerPrefs.SetInt("UserCoins", userCoins);

@@ -50,10 +50,9 @@ public class HorseScript : MonoBehaviour
             
             //Animation
 
-            float delta = 0;
-            delta = float.Parse(timeOfRaces[iOfHorse]);
-            prePos = new Vector2(float.Parse(arrayPoss[(iOfHorse * 2)] + ""), float.Parse(arrayPoss[(iOfHorse * 2 + 1)] + "") + consOy );
-            nexPos = new Vector2(float.Parse(arrayPoss[((iOfHorse + 1) * 2)] + ""), float.Parse(arrayPoss[((iOfHorse + 1) * 2 + 1)] + "") + consOy);
+            float delta = float.Parse(timeOfRaces[iOfHorse]);
+            prePos = new Vector2(float.Parse(arrayPoss[iOfHorse * 2]), float.Parse(arrayPoss[iOfHorse * 2 + 1]) + consOy );
+            nexPos = new Vector2(float.Parse(arrayPoss[(iOfHorse + 1) * 2]), float.Parse(arrayPoss[(iOfHorse + 1) * 2 + 1]) + consOy);
             // Velocity is displacement divided by the leg time, so each leg lasts its time in
             // seconds at any frame rate.
             currentVelocity = new Vector2((nexPos.x - prePos.x) / delta, (nexPos.y - prePos.y) / delta);
@@ -131,7 +130,6 @@ public class HorseScript : MonoBehaviour
         currentVelocity = new Vector2(0, 0);
         prePos = new Vector2(0, 0);
         nexPos = new Vector2(0, 0);
-        isNgangua = false;
         dOfHorse = 0;
         isFinish = false;
 

@@ -13,9 +13,9 @@ public class CameraGameScript : MonoBehaviour {
 
 	bool isGameRunning;
 	void Start () {
-		float camWidth = Camera.main.orthographicSize;
+		float halfHeight = Camera.main.orthographicSize;
 		// Half the view width in world units: orthographicSize times the aspect ratio.
-		minXPos = camWidth * Screen.width / Screen.height;
+		minXPos = halfHeight * Screen.width / Screen.height;
 		// 246 is the right end of the track in world x; the camera stops half a view short of it.
 		maxXPos = 246 - minXPos;
 

@@ -82,55 +82,55 @@ public class GameScript : AdScript {
 		// A weighted draw over 0..1999 picks the finishing pair; each range follows the order of
 		// indexOfWinBet, so 12 covers 597 of 2000 values and 56 only the value 0.
 		int randomIndex = UnityEngine.Random.Range (0, 2000);
-		int testIndex = 12;
+		int pairIndex = 12;
 		if (randomIndex > 1402) {
-			testIndex = 12;
+			pairIndex = 12;
 		}
 		else if (randomIndex > 962) {
-			testIndex = 13;
+			pairIndex = 13;
 		}
 		else if (randomIndex > 614) {
-			testIndex = 23;
+			pairIndex = 23;
 		}
 		else if (randomIndex > 399) {
-			testIndex = 14;
+			pairIndex = 14;
 		}
 		else if (randomIndex > 229) {
-			testIndex = 24;
+			pairIndex = 24;
 		}
 		else if (randomIndex > 145) {
-			testIndex = 34;
+			pairIndex = 34;
 		}
 		else if (randomIndex > 90) {
-			testIndex = 15;
+			pairIndex = 15;
 		}
 		else if (randomIndex > 63) {
-			testIndex = 25;
+			pairIndex = 25;
 		}
 		else if (randomIndex > 43) {
-			testIndex = 35;
+			pairIndex = 35;
 		}
 		else if (randomIndex > 27) {
-			testIndex = 45;
+			pairIndex = 45;
 		}
 		else if (randomIndex > 15) {
-			testIndex = 16;
+			pairIndex = 16;
 		}
 		else if (randomIndex > 7) {
-			testIndex = 26;
+			pairIndex = 26;
 		}
 		else if (randomIndex > 2) {
-			testIndex = 36;
+			pairIndex = 36;
 		}
 		else if (randomIndex > 0) {
-			testIndex = 46;
+			pairIndex = 46;
 		}
 		else {
-			testIndex = 56;
+			pairIndex = 56;
 		}
 
-		firstHorse = testIndex / 10;
-		secondHorse = testIndex % 10;
+		firstHorse = pairIndex / 10;
+		secondHorse = pairIndex % 10;
 		// Shifts the pair by oddsIndex with wrap so it matches how that odds table is rotated.
 		// Example: oddsIndex 2 turns 1 into (1 + 2 + 5) % 6 + 1 = 3.
 		firstHorse = (firstHorse + oddsIndex + 5)%6 + 1;
@@ -388,8 +388,8 @@ public class GameScript : AdScript {
 
 		float cons_Y = 1.65f;
 		float cons_X = -36.1f;
-		const float x = 1.9f;
-		const float y = 3f;
+		const float stepY = 1.9f;
+		const float stepX = 3f;
 
 		// Lays out 15 cells in a triangle: column i holds i + 1 cells, matching the order of
 		// indexOfWinBet.
@@ -398,10 +398,10 @@ public class GameScript : AdScript {
 				Button button = Instantiate(btnBetPrefab, new Vector3(cons_X, cons_Y, -2f), Quaternion.identity);
 				button.transform.SetParent(canvas_buttons.transform);
 				arrayBetButtons.Add (button);
-				cons_Y -= x;
+				cons_Y -= stepY;
 			}
 			cons_Y = 1.65f;
-			cons_X -= y;
+			cons_X -= stepX;
 		}
 
 		Set5RResult ();
